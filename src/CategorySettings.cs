@@ -65,9 +65,9 @@ namespace Autodesk.Ace.AceMigrationUtil
                 && string.IsNullOrEmpty(m_default.comboStr))
             {
                 //set the default value
-                m_default.inputStr = NativeMethods.GetDefaultStringFromAppropriateLocale(DefaultStrType.IntputStr);
-                m_default.outputStr = NativeMethods.GetDefaultStringFromAppropriateLocale(DefaultStrType.OutputStr);
-                m_default.comboStr = NativeMethods.GetDefaultStringFromAppropriateLocale(DefaultStrType.ComboStr);
+                m_default.inputStr = NativeMethods.GetDefaultStringFromAppropriateLocale(PlcSettingStrType.IntputStr);
+                m_default.outputStr = NativeMethods.GetDefaultStringFromAppropriateLocale(PlcSettingStrType.OutputStr);
+                m_default.comboStr = NativeMethods.GetDefaultStringFromAppropriateLocale(PlcSettingStrType.ComboStr);
             }
         }
 

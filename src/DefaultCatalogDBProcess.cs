@@ -139,7 +139,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             // Order matters to the tool: title, source, destination, overwrite, then user fields,
             // text value and web link flags.
             string strCmd = "MergeDatabase  -C  " + Resources.IDS_CATLOG_MERGE_STATUS_TITLE + "  " +
-                            Source + "  " + Destination + "  " + Overwrite.ToString() + " " + DbOptions.maintainUserFields.ToString() + "  " + 
+                            Source + "  " + Destination + "  " + Overwrite.ToString() + "  " + DbOptions.maintainUserFields.ToString() + "  " + 
                             DbOptions.maintainTextValue.ToString() + "  " + DbOptions.maintainWebLink.ToString();
             sucess = DBWrapperProcess.ExecDBMerge(strCmd);
 

@@ -393,7 +393,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                 Version externalVersion = null;
                 foreach (Version version in m_defaultSettings.Versions)
                 {
-                    if (ProductInfo.SelectedProduct.Equals(version.VersionName, StringComparison.CurrentCultureIgnoreCase))
+                    if (version.VersionName.Equals(ProductInfo.SelectedProduct, StringComparison.CurrentCultureIgnoreCase))
                     {
                         externalVersion = version;
                         break;

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
+using Autodesk.Ace.Controls;
 using System.Threading;
 using System.Collections;
 using System.Globalization;

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Autodesk.Ace.Controls;
 using System.Collections;
 using System.Collections.Generic;
 
