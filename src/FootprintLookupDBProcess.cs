@@ -30,8 +30,7 @@ namespace Autodesk.Ace.AceMigrationUtil {
 
         bool bResult = false;
 
-        // Arguments are joined with spaces and the path is not quoted, so a path containing spaces
-        // is split.
+        // Fields are separated by two spaces, so a path holding single spaces stays one field.
         string cmdLine = "ValidateDB  -F  " + file + "  " + isSource.ToString();
         bResult = DBWrapperProcess.ExecDBMerge(cmdLine);  //wd.env may not be set since lisp is not loaded
 

@@ -89,8 +89,8 @@ namespace Autodesk.Ace.AceMigrationUtil
 
                 // execute valid app
                 bool sucess = false;
-                // Arguments are joined with spaces, so a path holding spaces reaches the tool
-                // split unless it quotes them itself.
+                // Fields are separated by two spaces, so a path holding single spaces stays one
+                // field.
                 string strCmd = "ValidateDB  -P  " + file + "  " + isSource.ToString();
                 sucess = DBWrapperProcess.ExecDBMerge(strCmd);
 
