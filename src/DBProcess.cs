@@ -42,7 +42,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                 foreach (string file in existFiles)
                 {
                     string existFileExt = Path.GetExtension(file).ToLower(System.Globalization.CultureInfo.CurrentCulture);
-                    if (file.ToLower(System.Globalization.CultureInfo.CurrentCulture).Contains(fileName)
+                    if (Path.GetFileName(file).ToLower(System.Globalization.CultureInfo.CurrentCulture).Contains(fileName)
                         && string.Compare(Path.GetFileName(file), Path.GetFileName(targetFile), StringComparison.CurrentCultureIgnoreCase) != 0)
                     {
                         if (string.Compare(existFileExt, ".bak", StringComparison.CurrentCultureIgnoreCase) == 0

@@ -105,7 +105,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 
                 // execute valid app
                 bool sucess = false;
-                // Space-joined arguments; paths with spaces are not quoted here.
+                // Fields are separated by two spaces, so a path holding single spaces stays one field.
                 string strCmd = "ValidateDB  -C  " + file + "  " + isSource.ToString();
                 sucess = DBWrapperProcess.ExecDBMerge(strCmd);
 

@@ -451,7 +451,7 @@ namespace Autodesk.Ace.AceMigrationUtil
         public virtual string BackupFile(string file)
         {
             // Returns empty when backups are off or the file does not exist. Callers treat empty
-            // as "no backup made".
+            // as "no backup made". A backup that can't be written throws.
             if (!IsBackup)
             {
                 return string.Empty;
@@ -482,7 +482,10 @@ namespace Autodesk.Ace.AceMigrationUtil
             }
             catch (Exception ex)
             {
+                // Without its backup the file must not be overwritten, so the failure goes on to
+                // the caller.
                 m_errMsg = ex.Message;
+                throw;
             }
             return backupFileName;
         }
@@ -642,8 +645,7 @@ namespace Autodesk.Ace.AceMigrationUtil
         protected string m_comparedSource;
         protected string m_comparedDest;
         /// <summary>
-        /// Compare only appends to these collections; nothing shown clears them between calls on
-        /// the same instance.
+        /// Filled by Compare, which clears them first.
         /// </summary>
         protected Collection<string> m_changedText = new Collection<string>();
         protected Collection<string> m_addedText = new Collection<string>();
@@ -710,13 +712,16 @@ namespace Autodesk.Ace.AceMigrationUtil
         {
             try
             {
+                m_changedText.Clear();
+                m_addedText.Clear();
                 Collection<string> srcFileInfo = Common.ReadFileInfo(Source);
                 Collection<string> destFileInfo = Common.ReadFileInfo(Destination);
 
                 // Added lines go in just after the last source line found verbatim in the
-                // destination. Before any such match, they go in at index 1. Because this index is
-                // not advanced after an insert, consecutive added lines come out reversed. For
-                // example, dest [A,B,C] and source [B,X,Y] give [A,B,Y,X,C].
+                // destination. Before any such match, they go in at index 1, or 0 in an empty
+                // destination. Because this index is not advanced after an insert, consecutive
+                // added lines come out reversed. For example, dest [A,B,C] and source [B,X,Y] give
+                // [A,B,Y,X,C].
                 int destIndex = 0;
                 bool hasFound = false;
                 m_comparedSource = Source;
@@ -758,7 +763,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                         if (!hasFound)
                         {
                             string appendLine = srcInfo + " IDS_MERGE_ADDED_LINE";
-                            destFileInfo.Insert(destIndex + 1, appendLine);
+                            destFileInfo.Insert(Math.Min(destIndex + 1, destFileInfo.Count), appendLine);
                             m_addedText.Add(appendLine);
                         }
                     }

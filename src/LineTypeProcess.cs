@@ -97,14 +97,13 @@ namespace Autodesk.Ace.AceMigrationUtil
         {
             try
             {
+                m_changedText.Clear();
+                m_addedText.Clear();
                 Collection<string> srcFileInfo = Common.ReadFileInfo(Source);
                 Collection<string> destFileInfo = Common.ReadFileInfo(Destination);
 
                 int destIndex = 0;
                 bool hasFound = false;
-                // Fixed before the loop, so the key search only looks at the original destination
-                // lines, never at lines inserted during this pass.
-                int destCount = destFileInfo.Count;
                 m_comparedSource = Source;
                 m_comparedDest = Destination;
                 for (int i = 0; i < srcFileInfo.Count; i++)
@@ -122,9 +121,13 @@ namespace Autodesk.Ace.AceMigrationUtil
                         string[] compareString = srcFileInfo[i].Split(',');
                         hasFound = false;
 
-                        for (int j = 0; j < destCount; j++)
+                        // The key search runs over the whole list, where inserts have shifted the
+                        // original lines. A "*NAME" line matches the line with the same key; a
+                        // pattern line matches only the line after its own entry's name line.
+                        for (int j = 0; j < destFileInfo.Count; j++)
                         {
-                            if (destFileInfo[j].Contains(compareString[0]))
+                            if (destFileInfo[j].Split(',')[0].Equals(compareString[0])
+                                && (compareString[0].StartsWith("*") || j == destIndex + 1))
                             {
                                 if (Overwrite)
                                 {
@@ -132,6 +135,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                                     m_changedText.Add(destFileInfo[j]);
                                 }
                                 hasFound = true;
+                                destIndex = j;
                                 break;
                             }
                         }
@@ -139,10 +143,11 @@ namespace Autodesk.Ace.AceMigrationUtil
                         if (!hasFound)
                         {
                             string appendLine = srcFileInfo[i] + " IDS_MERGE_ADDED_LINE";
-                            // Pre-incrementing keeps added lines in source order. For example,
-                            // after a match at index 1, a new entry goes to 2 and its next line to
-                            // 3.
-                            destFileInfo.Insert(++destIndex, appendLine);
+                            // Incrementing keeps added lines in source order. For example, after a
+                            // match at index 1, a new entry goes to 2 and its next line to 3. In an
+                            // empty destination the entry starts at 0.
+                            destIndex = Math.Min(destIndex + 1, destFileInfo.Count);
+                            destFileInfo.Insert(destIndex, appendLine);
                             m_addedText.Add(appendLine);
 
                             //log the next line of the linetype information as well

@@ -90,8 +90,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                     return true;
                 }
 
-                // Encoding.Default here, while CreateMenuFile uses StreamReader's default
-                // encoding.
+                // Encoding.Default, the system ANSI code page, as in CreateMenuFile.
                 using (StreamReader sr = new StreamReader(file, Encoding.Default))
                 {
                     string text = string.Empty;
@@ -330,17 +329,24 @@ namespace Autodesk.Ace.AceMigrationUtil
                         // Find previous id line if exist, otherwise goto previous id.
                         existingId--;
                         previousId = existingId.ToString();
-                        // This looks for a line whose whole text equals the decremented number,
+                        // This looks for the id line of the decremented number, "**M99=...",
                         // trying 99, 98 and so on. Past 0 the loop stops with index still
                         // negative.
-                        index = mergedSourceText.IndexOf(previousId);
+                        index = -1;
+                        for (int line = 0; line < mergedSourceText.Count && index < 0; line++)
+                        {
+                            if (mergedSourceText[line].StartsWith("**M" + previousId + "="))
+                            {
+                                index = line;
+                            }
+                        }
                     } while (index < 0);
 
                     // goto end of file, otherwise after previous id line.
                     int tempCount = mergedSourceText.Count - 1;
                     // When such a line was found, insertion goes after the last line of its group.
                     // The group ends before the next "**M" or ";**M" line.
-                    if (index > 0)
+                    if (index > -1)
                     {
                         tempCount = index + 1;
                         for (; tempCount < mergedSourceText.Count; tempCount++)
@@ -387,7 +393,7 @@ namespace Autodesk.Ace.AceMigrationUtil
         private MenuFile CreateMenuFile(string file)
         {
             MenuFile result = new MenuFile();
-            using (StreamReader sr = new StreamReader(file))
+            using (StreamReader sr = new StreamReader(file, Encoding.Default))
             {
                 // An empty file gives an empty MenuFile, so every source entry counts as added.
                 if (sr.EndOfStream)

@@ -28,6 +28,8 @@ namespace Autodesk.Ace.AceMigrationUtil {
         return true;
       ArrayList sourceStyles = GetStyleNames(Source);
       ArrayList destStyles = GetStyleNames(Destination);
+      if (sourceStyles == null || destStyles == null)
+        return false;
       
       if (m_overwrite) {
         // The backup is taken before any style is copied, so it holds the destination as it was.
@@ -49,20 +51,21 @@ namespace Autodesk.Ace.AceMigrationUtil {
 
     private static ArrayList GetStyleNames(string file) {
       try {
-        ResultBuffer cmdArgs = new ResultBuffer();
-        //add file to readin table styles from
-        cmdArgs.Add(new TypedValue((int)LispDataType.Text, file));
-        ResultBuffer names = new ResultBuffer();  //output result buffer, filled with the style names
-        // The output buffer is seeded with one empty text entry before the native call fills it;
-        // that entry is read back as a name too.
-        names.Add(new TypedValue((int)DxfCode.Text, string.Empty));
-        try { NativeMethods.DbxGetTStyle(cmdArgs.UnmanagedObject, names.UnmanagedObject); } catch (Exception) { }  //ignore and return whatever names were collected
-        ArrayList styleNames = new ArrayList();
-        foreach (TypedValue tv in names) {
-          if (tv.TypeCode.Equals((short)LispDataType.Text))
-            styleNames.Add(tv.Value);
+        using (ResultBuffer cmdArgs = new ResultBuffer())
+        using (ResultBuffer names = new ResultBuffer()) {  //output result buffer, filled with the style names
+          //add file to readin table styles from
+          cmdArgs.Add(new TypedValue((int)LispDataType.Text, file));
+          // The output buffer is seeded with one empty text entry before the native call fills it;
+          // that entry is read back as a name too.
+          names.Add(new TypedValue((int)DxfCode.Text, string.Empty));
+          try { NativeMethods.DbxGetTStyle(cmdArgs.UnmanagedObject, names.UnmanagedObject); } catch (Exception) { return null; }  //a failed read is a failure, not an empty list
+          ArrayList styleNames = new ArrayList();
+          foreach (TypedValue tv in names) {
+            if (tv.TypeCode.Equals((short)LispDataType.Text))
+              styleNames.Add(tv.Value);
+          }
+          return styleNames;
         }
-        return styleNames;
       } catch (Exception) { }
       // Null means failure; callers must test for it before enumerating.
       return null; //the calling method will handle with a failure
@@ -73,15 +76,16 @@ namespace Autodesk.Ace.AceMigrationUtil {
     /// </summary>
     private void CopyTableStyle(string name) {
       try {
-        ResultBuffer cmdArgs = new ResultBuffer();
-        //add file to readin table styles from
-        cmdArgs.Add(new TypedValue((int)LispDataType.Text, Source));
-        cmdArgs.Add(new TypedValue((int)LispDataType.Text, Destination));
-        cmdArgs.Add(new TypedValue((int)LispDataType.Text, name));
-        if (this.m_overwrite) //overwrite style if it exists
-          NativeMethods.DbxOverwriteTStyle(cmdArgs.UnmanagedObject);
-        else
-          NativeMethods.DbxCopyTStyle(cmdArgs.UnmanagedObject);
+        using (ResultBuffer cmdArgs = new ResultBuffer()) {
+          //add file to readin table styles from
+          cmdArgs.Add(new TypedValue((int)LispDataType.Text, Source));
+          cmdArgs.Add(new TypedValue((int)LispDataType.Text, Destination));
+          cmdArgs.Add(new TypedValue((int)LispDataType.Text, name));
+          if (this.m_overwrite) //overwrite style if it exists
+            NativeMethods.DbxOverwriteTStyle(cmdArgs.UnmanagedObject);
+          else
+            NativeMethods.DbxCopyTStyle(cmdArgs.UnmanagedObject);
+        }
       } catch (Exception) { }
     }
   }

@@ -118,6 +118,8 @@ namespace Autodesk.Ace.AceMigrationUtil
         {
             try
             {
+                m_changedText.Clear();
+                m_addedText.Clear();
                 Collection<string> source = Common.ReadFileInfo(Source);
                 Collection<string> dest = Common.ReadFileInfo(Destination);
                 int lastIndex = 0;
@@ -162,9 +164,9 @@ namespace Autodesk.Ace.AceMigrationUtil
                                 sourceString = texts[0].Substring(1);
                             }
 
-                            // This is a substring test, and the first destination line containing
-                            // the key wins.
-                            if (destString.Contains(sourceString))
+                            // The first destination line whose own key, before its first comma,
+                            // equals the source key wins.
+                            if (destString.Split(',')[0].Equals(sourceString))
                             {
                                 // Without Overwrite, a key match only stops the line from being
                                 // added. Nothing is recorded as changed.
@@ -187,8 +189,9 @@ namespace Autodesk.Ace.AceMigrationUtil
                             string newLine = text + " IDS_MERGE_ADDED_LINE";
                             // Each added line goes right after the last matched or added line, so
                             // additions keep source order. With no earlier match, the first one
-                            // lands at index 1.
-                            dest.Insert(++lastIndex, newLine);
+                            // lands at index 1, or at 0 in an empty destination.
+                            lastIndex = Math.Min(lastIndex + 1, dest.Count);
+                            dest.Insert(lastIndex, newLine);
                             m_addedText.Add(newLine);
                         }
                     }

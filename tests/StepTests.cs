@@ -34,6 +34,24 @@ namespace Autodesk.Ace.AceMigrationUtil.Tests
         }
 
         [Fact]
+        public void FileCopyKeepsATargetThatCannotBeBackedUp()
+        {
+            string source = Sample.Folder("copy-nobak-src");
+            string target = Sample.Folder("copy-nobak-dst");
+            // A name at the file system's limit leaves no room for the backup's ".bak".
+            string name = new string('a', 251) + ".txt";
+            Sample.Write(Path.Combine(source, name), "new");
+            string kept = Sample.Write(Path.Combine(target, name), "old");
+            FileProcess step = Sample.Step("FileProcess", Path.Combine(source, name), target, "IDS_OPTION_COPY", true);
+
+            step.StartProcess();
+
+            Assert.Equal("old", File.ReadAllText(kept).Trim());
+            Assert.Equal(string.Empty, step.BackupPath);
+            Assert.NotEmpty(step.ErrMsg);
+        }
+
+        [Fact]
         public void FileCopyOfAWildcardTakesOnlyMatchingTopLevelFiles()
         {
             string source = Sample.Folder("copy-wild-src");
@@ -83,7 +101,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Tests
         {
             string folder = Sample.Folder("wdenv");
             string source = Sample.Write(Path.Combine(folder, "old.env"), "* settings", "WD,%PF_DIR%/support/", "WD_SCRATCH,c:/new/", "WD_PROJ,c:/proj/");
-            string target = Sample.Write(Path.Combine(folder, "wd.env"), "* settings", "WD,%PF_DIR%/support/", "*WD_SCRATCH,c:/old/");
+            string target = Sample.Write(Path.Combine(folder, "wd.env"), "* settings", "WD,%PF_DIR%/support/", "*WD_SCRATCH,c:/old/", "WD_PROJS,c:/all/");
             FileProcess step = Sample.Step("WdEnvProcess", source, target, "IDS_OPTION_MERGE", true);
             Assert.IsType<WdEnvProcess>(step);
             Assert.True(step.ValidateContent(source, true));
@@ -92,8 +110,21 @@ namespace Autodesk.Ace.AceMigrationUtil.Tests
 
             Assert.Equal(new[] { "* settings", "WD,%PF_DIR%/support/",
                 "* Added by migration " + Today, "WD_PROJ,c:/proj/",
-                "* Changed by migration " + Today, "WD_SCRATCH,c:/new/" }, File.ReadAllLines(target));
+                "* Changed by migration " + Today, "WD_SCRATCH,c:/new/", "WD_PROJS,c:/all/" }, File.ReadAllLines(target));
             Assert.True(File.Exists(target + ".bak"));
+        }
+
+        [Fact]
+        public void WdEnvMergeIntoAnEmptyFileAddsEachLine()
+        {
+            string folder = Sample.Folder("wdenv-empty");
+            string source = Sample.Write(Path.Combine(folder, "old.env"), "WD,%PF_DIR%/support/", "WD_PROJ,c:/proj/");
+            string target = Sample.Write(Path.Combine(folder, "wd.env"));
+
+            Assert.True(Sample.Step("WdEnvProcess", source, target, "IDS_OPTION_MERGE", true).StartProcess());
+
+            Assert.Equal(new[] { "* Added by migration " + Today, "WD,%PF_DIR%/support/",
+                "* Added by migration " + Today, "WD_PROJ,c:/proj/" }, File.ReadAllLines(target));
         }
 
         [Fact]
@@ -120,8 +151,8 @@ namespace Autodesk.Ace.AceMigrationUtil.Tests
             Assert.Equal(new[] { "**M100=*STANDARD", "Symbols",
                 "; Changed by migration " + Today, "Push Buttons|pb.png|PB1",
                 "; Added by migration " + Today, "Switch|ss.png|SS1",
-                "**M300=*OTHER", "Lamp|l.png|LMP",
-                "; Added by migration " + Today, "**M200=*PANEL", "Panel", "Terminal|t.png|TRM" }, File.ReadAllLines(target));
+                "; Added by migration " + Today, "**M200=*PANEL", "Panel", "Terminal|t.png|TRM",
+                "**M300=*OTHER", "Lamp|l.png|LMP" }, File.ReadAllLines(target));
         }
 
         [Fact]
@@ -139,17 +170,35 @@ namespace Autodesk.Ace.AceMigrationUtil.Tests
                 "*BORDER,Border", "A,.5,-.25,0", "*CENTER,Center", "A,1,-.5" }, File.ReadAllLines(target));
         }
 
+        [Fact]
+        public void LineTypeMergeOverwritesOnlyTheEntrysOwnPattern()
+        {
+            string folder = Sample.Folder("lin-overwrite");
+            string source = Sample.Write(Path.Combine(folder, "old.lin"), "*BORDER,Border", "A,.5,-.25,0,.5");
+            string target = Sample.Write(Path.Combine(folder, "lines.lin"), "*DASHED,Dashed __ __", "A,.5,-.25", "*BORDER,Border", "A,.5,-.25,0");
+
+            Assert.True(Sample.Step("LineTypeProcess", source, target, "IDS_OPTION_MERGE", true).StartProcess());
+
+            Assert.Equal(new[] { "*DASHED,Dashed __ __", "A,.5,-.25", "*BORDER,Border",
+                "; Changed by migration " + Today, "A,.5,-.25,0,.5" }, File.ReadAllLines(target));
+        }
+
         [Theory]
         [InlineData("DefaultCatalogDBProcess", "IDS_OPTION_USER;IDS_OPTION_WEBLINK")]
         [InlineData("FootprintLookupDBProcess", "")]
         [InlineData("PlcDBProcess", "")]
         public void DatabaseStepValidatesAndMergesThroughTheHelper(string processType, string otherOptions)
         {
-            string folder = Sample.Folder("db-" + processType);
+            // The folder's path holds a space and the databases' base name.
+            string folder = Sample.Folder("db x " + processType);
             string source = Sample.Write(Path.Combine(folder, "old", "x.mdb"), "old database");
             string target = Sample.Write(Path.Combine(folder, "new", "x.mdb"), "new database");
-            FileProcess step = Sample.Step(processType, source, target, "IDS_OPTION_MERGE", true, false, otherOptions);
+            Sample.Write(Path.Combine(folder, "new", "other.mdb"), "another database");
+            FileProcess step = Sample.Step(processType, Path.Combine(folder, "missing.mdb"), target, "IDS_OPTION_MERGE", true, false, otherOptions);
             Assert.IsAssignableFrom<DBProcess>(step);
+            Assert.False(step.StartProcess());
+            Assert.Equal(string.Empty, step.BackupPath);
+            step.Source = source;
 
             Assert.True(step.ValidateContent(source, true));
             Assert.True(step.ValidateContent(target, false));
