@@ -378,6 +378,11 @@ namespace Autodesk.Ace.AceMigrationUtil
                 if (!string.IsNullOrEmpty(Path.GetExtension(filePath)))
                 {
                     directory = Path.GetDirectoryName(filePath);
+                    // A bare file name lies in the working directory.
+                    if (directory.Length == 0)
+                    {
+                        directory = ".";
+                    }
                 }
                 else
                 {

@@ -120,17 +120,18 @@ namespace Autodesk.Ace.AceMigrationUtil
                 // split to get parameter
                 string[] contents = content.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 // Keys match case-sensitively. Because of RemoveEmptyEntries, "WD_CAT,,x" yields
-                // "x" as the value.
+                // "x" as the value, and "WD_CAT," an empty one.
+                string value = contents.Length > 1 ? contents[1] : string.Empty;
                 switch (contents[0])
                 {
                     case "WD_CAT":
-                        SetFilePath(contents[1], ref m_wdCat);
+                        SetFilePath(value, ref m_wdCat);
                         break;
                     case "WD_USERCKTDIR":
-                        SetFilePath(contents[1], ref m_wdUsercktdir);
+                        SetFilePath(value, ref m_wdUsercktdir);
                         break;
                     case "WD_SLB":
-                        SetFilePath(contents[1], ref m_wdSlb);
+                        SetFilePath(value, ref m_wdSlb);
                         break;
                 }
             }
@@ -178,16 +179,15 @@ namespace Autodesk.Ace.AceMigrationUtil
             {
                 int index1 = path.LastIndexOf("%");
                 // For "%ABC%\lib": index 0, index1 4, envKey "%ABC%", and the remainder "lib",
-                // with the separator after the closing '%' skipped.
-                string envKey = path.Substring(index, index1 + 1);
-                string tempString2 = path.Substring(index1 + 2);
+                // with the separator after the closing '%' skipped. "%ABC%" alone leaves "".
+                string envKey = path.Substring(index, index1 - index + 1);
+                string tempString2 = path.Substring(index1 + 1).TrimStart('\\');
 
                 // get product path and remove variables from path
-                if (MigrationSettings.Instance.SelectedProductPaths.Count > 0)
+                if (MigrationSettings.Instance.SelectedProductPaths.TryGetValue(envKey, out tempPath))
                 {
-                    tempPath = MigrationSettings.Instance.SelectedProductPaths[envKey];
-                    // Only paths built from a product variable are lower-cased. Without selected
-                    // product paths, the variable stays in the path as written.
+                    // Only paths built from a product variable are lower-cased. A variable with no
+                    // selected product path, such as a user's own, stays in the path as written.
                     path = System.IO.Path.Combine(tempPath, tempString2).ToLower(System.Globalization.CultureInfo.CurrentCulture);
                 }
             }

@@ -107,7 +107,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             m_prevWdEnv = null;
             m_currentWdEnv = null;
 
-            if (m_defaultSettings != null && !string.IsNullOrEmpty(settingFilePath))
+            if (m_defaultSettings != null && m_defaultSettings.Versions.Count > 0 && !string.IsNullOrEmpty(settingFilePath))
             {
                 // Only the first version in the file is the base set. When a file path is given,
                 // its name becomes the selected product before the alias maps are built from it.
@@ -143,18 +143,20 @@ namespace Autodesk.Ace.AceMigrationUtil
                 if (string.IsNullOrEmpty(path) || !Common.FileExisted(path))
                 {
                     // A missing or empty path falls back to the settings embedded in the assembly.
-                    Stream resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(typeof(MigrationSettings),@"Resources.DefaultSettings.migr");
-                    parsedSetting = serializer.Deserialize(resourceStream) as Settings;
-                    resourceStream.Close();
+                    using (Stream resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(typeof(MigrationSettings),@"Resources.DefaultSettings.migr"))
+                    {
+                        parsedSetting = serializer.Deserialize(resourceStream) as Settings;
+                    }
                 }
                 else
                 {
-                    XmlTextReader reader = new XmlTextReader(path);
-                    // With no resolver, the XML reader does not fetch external DTDs or entities
-                    // named in the file.
-                    reader.XmlResolver = null;
-                    parsedSetting = serializer.Deserialize(reader) as Settings;
-                    reader.Close();
+                    using (XmlTextReader reader = new XmlTextReader(path))
+                    {
+                        // With no resolver, the XML reader does not fetch external DTDs or entities
+                        // named in the file.
+                        reader.XmlResolver = null;
+                        parsedSetting = serializer.Deserialize(reader) as Settings;
+                    }
                 }
  
                 return parsedSetting;
@@ -298,7 +300,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                                 {
                                     entryInfo.defaultDest = file.Destination.Path;
                                 }
-                                if (!entryInfo.defaultDest.EndsWith("\\") && !entryInfo.defaultSource.EndsWith("%")) entryInfo.defaultDest += "\\";
+                                if (!entryInfo.defaultDest.EndsWith("\\") && !entryInfo.defaultDest.EndsWith("%")) entryInfo.defaultDest += "\\";
 
                                 if (!string.IsNullOrEmpty(file.CopyMergeOption))
                                 {
@@ -345,10 +347,13 @@ namespace Autodesk.Ace.AceMigrationUtil
                                     if (!FileProcess.ValidateContent(srcFile, true) || !FileProcess.ValidateContent(destFile, false))
                                         FileProcesslist.Remove(FileProcess);
                                 }
-                                FileProcess.CustomizedExtension = file.CustomizedExtension;
-                                // Processes with a customised extension start hidden until an
-                                // environment override makes them visible.
-                                FileProcess.Visible = string.IsNullOrEmpty(file.CustomizedExtension) ? true : false;
+                                if (FileProcess != null)
+                                {
+                                    FileProcess.CustomizedExtension = file.CustomizedExtension;
+                                    // Processes with a customised extension start hidden until an
+                                    // environment override makes them visible.
+                                    FileProcess.Visible = string.IsNullOrEmpty(file.CustomizedExtension) ? true : false;
+                                }
                             }
 
                             // A first-found entry stops after the first file that reaches this
@@ -369,6 +374,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                     entryInfo.defineInWdEnv = entry.DefineInWdEnv;
                     entryInfo.backup = entry.IsBackup;
                     entryInfo.recursive = entry.Recursive;
+                    entryInfo.firstFound = entry.FirstFound;
                     entryMap.Add(entry.EntryName, entryInfo);
 
                     // Only entries tied to the environment file are tracked, keyed by entry name
@@ -405,12 +411,16 @@ namespace Autodesk.Ace.AceMigrationUtil
                 foreach (Entries entries in externalVersion.AllEntries)
                 {
                     CopyType copyType = (CopyType)Enum.Parse(typeof(CopyType), entries.CopyType);
-                    EntriesInfo entriesInfo = m_entriesMap[entries.EntriesName];
+                    // A group that the first version lacks is added to the map.
+                    EntriesInfo entriesInfo;
+                    m_entriesMap.TryGetValue(entries.EntriesName, out entriesInfo);
 
                     if (entriesInfo == null)
                     {
                         entriesInfo = new EntriesInfo();
                         entriesInfo.entryData = new Dictionary<string, EntryInfo>();
+                        entriesInfo.name = entries.EntriesName;
+                        m_entriesMap.Add(entries.EntriesName, entriesInfo);
                     }
 
                     entriesInfo.selected = m_isCustom ? false : entries.Selected;
@@ -418,14 +428,18 @@ namespace Autodesk.Ace.AceMigrationUtil
 
                     foreach (Entry entry in entries.AllEntry)
                     {
-                        EntryInfo entryInfo = entriesInfo.entryData[entry.EntryName];
+                        EntryInfo entryInfo;
+                        entriesInfo.entryData.TryGetValue(entry.EntryName, out entryInfo);
                         if (entryInfo == null)
                         {
                             entryInfo = new EntryInfo();
                             entryInfo.processes = new ArrayList();
+                            entriesInfo.entryData.Add(entry.EntryName, entryInfo);
                         }
 
                         ArrayList FileProcesslist = entryInfo.processes;
+                        // As in the first pass, each entry captures its own defaults.
+                        IsFirstRun = true;
 
                         entryInfo.selected = m_isCustom ? false : entry.Selected;
                         entryInfo.processType = entry.ProcessType;
@@ -778,11 +792,13 @@ namespace Autodesk.Ace.AceMigrationUtil
                 if (!Path.GetExtension(file).Equals(".migr", StringComparison.CurrentCultureIgnoreCase))
                     return false;
 
-                XmlTextReader reader = new XmlTextReader(file);
-                reader.XmlResolver = null;
-                XmlSerializer serializer = new XmlSerializer(typeof(Settings));
-                Settings parsedSetting = serializer.Deserialize(reader) as Settings;
-                reader.Close();
+                Settings parsedSetting;
+                using (XmlTextReader reader = new XmlTextReader(file))
+                {
+                    reader.XmlResolver = null;
+                    XmlSerializer serializer = new XmlSerializer(typeof(Settings));
+                    parsedSetting = serializer.Deserialize(reader) as Settings;
+                }
                 if (parsedSetting != null)
                     return true;
                 else
@@ -1154,9 +1170,9 @@ namespace Autodesk.Ace.AceMigrationUtil
                 try
                 {
                     RollBackInfo rollBackInfo = enumerator.Value as RollBackInfo;
-                    // A null value ends the whole walk, not just this entry, so the entries
-                    // enumerated after it are not updated.
-                    if (rollBackInfo == null) break;
+                    // An entry without a rollback record is skipped; the walk goes on with the
+                    // next one.
+                    if (rollBackInfo == null) continue;
 
                     string entryName = enumerator.Key.ToString();
                     string entriesName = m_rollBackEntryMap[entryName];

@@ -161,6 +161,7 @@ namespace Autodesk.Ace.AceMigrationUtil {
                 ProductInfo.m_installedProductInfo.Add(productName, productPath);
               }
             }
+            acadeLangKey.Close();
           }
         }
       }
@@ -234,7 +235,7 @@ namespace Autodesk.Ace.AceMigrationUtil {
     private static string GetRoamableRootFolder(string rootRegKey) {
       try {
         RegistryKey productRootKey = Registry.CurrentUser.OpenSubKey(ProductInfo.StripWOWFromCURegKey(rootRegKey));
-        object regKey = productRootKey.GetValue("RoamableRootFolder");
+        object regKey = productRootKey != null ? productRootKey.GetValue("RoamableRootFolder") : null;
         if (productRootKey != null)
           productRootKey.Close();
         if (regKey == null) {
@@ -281,7 +282,7 @@ namespace Autodesk.Ace.AceMigrationUtil {
         aeDataFolder = string.Empty;
         //get user data folder stored on reg this is the preferred value
         RegistryKey aeRegKey = Registry.CurrentUser.OpenSubKey(ProductInfo.StripWOWFromCURegKey(rootRegKey));
-        object regVal = aeRegKey.GetValue("RoamingUserMyDocsAcadeFolder");
+        object regVal = aeRegKey != null ? aeRegKey.GetValue("RoamingUserMyDocsAcadeFolder") : null;
         if (aeRegKey != null)
           aeRegKey.Close();
 
@@ -297,8 +298,11 @@ namespace Autodesk.Ace.AceMigrationUtil {
         if (!string.IsNullOrEmpty(aeDataFolder) && System.IO.Directory.Exists(aeDataFolder) && ProductInfo.IsAeDataFolder(aeDataFolder))
           return aeDataFolder;
 
-        //otherwise we just search the path for AeData dir
-        return aeDataFolder = ProductInfo.FindFirstDefaultSupportFile(true, "AeData", rootRegKey);
+        //otherwise we just search the path for AeData dir, which comes back without the ending backslash
+        aeDataFolder = ProductInfo.FindFirstDefaultSupportFile(true, "AeData", rootRegKey);
+        if (!string.IsNullOrEmpty(aeDataFolder) && !aeDataFolder.EndsWith("\\"))
+          aeDataFolder = aeDataFolder + "\\";
+        return aeDataFolder;
       } catch {
         return string.Empty;
       }
@@ -499,14 +503,17 @@ namespace Autodesk.Ace.AceMigrationUtil {
             if (isACAD && (!profileName.ToLower(System.Globalization.CultureInfo.CurrentCulture).Contains(sKeyCheck.ToLower(System.Globalization.CultureInfo.CurrentCulture))))
               continue;
             //open the profile's General key and read the value
-            productRootKey = Registry.CurrentUser.OpenSubKey(profileKey + profileName + @"\General");
-            if (productRootKey != null) {
-              regVal = productRootKey.GetValue(regValName);
+            RegistryKey generalKey = Registry.CurrentUser.OpenSubKey(profileKey + profileName + @"\General");
+            if (generalKey != null) {
+              regVal = generalKey.GetValue(regValName);
+              generalKey.Close();
               //return the first non-empty value
               if (regVal != null) {
                 value = regVal.ToString();
-                if (!string.IsNullOrEmpty(value))
+                if (!string.IsNullOrEmpty(value)) {
+                  productRootKey.Close();
                   return value;
+                }
               }
             }
           }

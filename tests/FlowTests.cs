@@ -27,7 +27,8 @@ namespace Autodesk.Ace.AceMigrationUtil.Tests
         [Fact]
         public void ProductDetectionFindsTheEarlierProductAndItsFolders()
         {
-            Assert.Equal(new[] { SampleInstall.ProductFamily + " 2000", SampleInstall.EarlierProduct }, Sample.Installed);
+            Assert.Equal(new[] { SampleInstall.ProductFamily + " 1999", SampleInstall.ProductFamily + " 2000", SampleInstall.EarlierProduct },
+                Sample.Installed);
             Assert.Equal(SampleInstall.EarlierProduct, ProductInfo.SelectedProduct);
             ProductPaths earlier = ProductInfo.SelectedProductInfo;
             Assert.Equal(Sample.Earlier + "/install/", Norm(earlier.installDir));
@@ -39,6 +40,18 @@ namespace Autodesk.Ace.AceMigrationUtil.Tests
             Assert.Equal(Sample.Current + "/docs/aedata/plc/", Norm(ProductInfo.CurrentProductInfo.plcDir));
             Assert.Equal(Sample.Current + "/roaming/support/menu.dat",
                 Norm(ProductInfo.FindFirstProfileSupportFile(true, "menu.dat", SampleInstall.CurrentKey)));
+        }
+
+        [Fact]
+        public void ProductDetectionFallsBackWhereTheUserKeysLackAFolder()
+        {
+            ProductPaths neverRun = ProductInfo.GetInstalledProductInfo(SampleInstall.ProductFamily + " 2000");
+            Assert.Equal(Sample.Earlier + "/install/", Norm(neverRun.roamableRootFolder));
+            Assert.Equal(Sample.Root + "/profile/my documents/acade 2000/aedata/", Norm(neverRun.aeDataFolder));
+
+            ProductPaths profileOnly = ProductInfo.GetInstalledProductInfo(SampleInstall.ProductFamily + " 1999");
+            Assert.Equal(Sample.Earlier + "/docs/aedata/catalogs/", Norm(profileOnly.catalogsDir));
+            Assert.Equal(Sample.Earlier + "/docs/aedata/plc/", Norm(profileOnly.plcDir));
         }
 
         [Fact]
@@ -110,22 +123,45 @@ namespace Autodesk.Ace.AceMigrationUtil.Tests
             {
                 Sample.Write(Path.Combine(folder, name, "a.lin"), "*" + name + ",line", "A,1");
             }
-            string file = Sample.Write(Path.Combine(folder, "two.migr"),
-                "<Settings>", Version("Base", folder + "/one"), Version("Custom", folder + "/two"), "</Settings>");
+            string file = Sample.Write(Path.Combine(folder, "two.migr"), "<Settings>", Version("Base", Group("IDS_SUPPORT_FILES", folder + "/one")),
+                Version("Custom", Group("IDS_SUPPORT_FILES", folder + "/two"), Group("IDS_MISCELLANEOUS_CONTENT", folder + "/two")), "</Settings>");
 
             settings.InitializeSettings(file, false);
 
             Assert.Equal("Custom", ProductInfo.SelectedProduct);
             Assert.Equal(folder + "/two/a.lin", Norm(OnlyStep(settings, "IDS_SUPPORT_FILES", "IDS_LINE_TYPES").Source));
+            Assert.Equal(folder + "/two/a.lin", Norm(OnlyStep(settings, "IDS_MISCELLANEOUS_CONTENT", "IDS_LINE_TYPES").Source));
         }
 
-        private static string Version(string name, string source)
+        [Fact]
+        public void SaveAsKeepsAFirstFoundEntry()
         {
-            return "<Version name=\"" + name + "\"><Entries name=\"IDS_SUPPORT_FILES\" selected=\"true\" copyType=\"FileMerge\">"
-                + "<Entry name=\"IDS_LINE_TYPES\" selected=\"true\" processType=\"LineTypeProcess\" extSupported=\"lin\">"
+            string folder = Sample.Folder("first-found");
+            foreach (string name in new[] { "one", "dest" })
+            {
+                Sample.Write(Path.Combine(folder, name, "a.lin"), "*" + name + ",line", "A,1");
+            }
+            settings.InitializeSettings(Sample.Write(Path.Combine(folder, "first.migr"),
+                "<Settings>", Version("Base", Group("IDS_SUPPORT_FILES", folder + "/one", " firstFound=\"true\"")), "</Settings>"), false);
+            string saved = Path.Combine(folder, "saved.migr");
+
+            settings.SaveSettingsToFile(saved);
+
+            Assert.Contains("firstFound=\"true\"", File.ReadAllText(saved));
+        }
+
+        private static string Version(string name, params string[] groups)
+        {
+            return "<Version name=\"" + name + "\">" + string.Concat(groups) + "</Version>";
+        }
+
+        private static string Group(string name, string source, string entryAttributes = "")
+        {
+            return "<Entries name=\"" + name + "\" selected=\"true\" copyType=\"FileMerge\">"
+                + "<Entry name=\"IDS_LINE_TYPES\" selected=\"true\" processType=\"LineTypeProcess\" extSupported=\"lin\"" + entryAttributes + ">"
                 + "<File copyMergeOption=\"IDS_OPTION_MERGE\"><Source><Path>" + source + "</Path><Filename>a.lin</Filename></Source>"
                 + "<Destination><Path>" + Path.GetDirectoryName(source) + "/dest</Path><Filename>a.lin</Filename></Destination></File>"
-                + "</Entry></Entries></Version>";
+                + "</Entry></Entries>";
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.IO;
 using Xunit;
 
@@ -56,6 +57,18 @@ namespace Autodesk.Ace.AceMigrationUtil.Tests
             Assert.Equal("/a\\", Common.GetDirectory("/a/x.mdb;/b/y.mdb"));
             Assert.Equal("/a\\", Common.GetDirectory("/a"));
             Assert.Equal(string.Empty, Common.GetDirectory(null));
+        }
+
+        [Fact]
+        public void EnvFileInfoTakesEmptyValuesBareAliasesAndUnknownVariables()
+        {
+            Sample.LoadDefaults();
+
+            EnvFileInfo env = new EnvFileInfo(new Collection<string> { "* paths", "WD_CAT,%PF_DIR%", "WD_SLB,", "WD_USERCKTDIR,%MINE%/circuits" }, "wd.env");
+
+            Assert.Equal(Sample.Earlier + "/install/", env.CatalogPath.Replace('\\', '/'));
+            Assert.Equal(string.Empty, env.WdSlb);
+            Assert.Equal("%MINE%\\circuits\\", env.WdUsercktdir);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using AceHost;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -32,18 +33,35 @@ namespace Autodesk.Ace.AceMigrationUtil.Tests
             }
             HostApplicationServices.Current = SampleInstall.Create(Path.Combine(Root, "sample"), true);
 
-            // An older product beside the earlier one while ProductInfo scans the registry, so
-            // that the scan has a latest one to choose.
+            // Two older products beside the earlier one while ProductInfo scans the registry, so
+            // that the scan has a latest one to choose. The user never ran the first, which has
+            // its data folder in the user's documents; the second has only a profile whose search
+            // path holds a data folder.
             using (RegistryKey older = Registry.LocalMachine.CreateSubKey(OlderKey))
             {
                 older.SetValue("ProductName", SampleInstall.ProductFamily + " 2000");
                 older.SetValue("ACADLocation", Path.Combine(Earlier, "install"));
             }
+            Environment.SetEnvironmentVariable("USERPROFILE", Path.Combine(Root, "profile"));
+            Write(Path.Combine(Root, "profile", "My Documents", "Acade 2000", "AeData", "Catalogs", "x.mdb"), "database");
+            using (RegistryKey older = Registry.LocalMachine.CreateSubKey(ProfileOnlyKey))
+            {
+                older.SetValue("ProductName", SampleInstall.ProductFamily + " 1999");
+                older.SetValue("ACADLocation", Path.Combine(Earlier, "install"));
+            }
+            using (RegistryKey general = Registry.CurrentUser.CreateSubKey(ProfileOnlyKey + @"\Profiles\<<ACADE>>\General"))
+            {
+                general.SetValue("ACAD", Path.Combine(Earlier, "docs"));
+            }
             Installed = ProductInfo.InstalledProducts;
             Registry.LocalMachine.DeleteSubKeyTree(OlderKey);
+            Registry.LocalMachine.DeleteSubKeyTree(ProfileOnlyKey);
+            Registry.CurrentUser.DeleteSubKeyTree(ProfileOnlyKey);
         }
 
         private const string OlderKey = @"Software\Vendor\Host\R0.5\ACE-0:409";
+
+        private const string ProfileOnlyKey = @"Software\Vendor\Host\R0.4\ACE-4:409";
 
         /// <summary>
         /// The products that ProductInfo found.
