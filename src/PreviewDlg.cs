@@ -53,9 +53,8 @@ namespace Autodesk.Ace.AceMigrationUtil
 
                 if (text.Contains("IDS_MERGE_ADDED_LINE"))
                 {
-                    displayedText = text.Replace(" IDS_MERGE_ADDED_LINE", string.Empty);
-                    // If a line carries both tags, it is shown in blue, with only the added tag
-                    // stripped.
+                    displayedText = displayedText.Replace(" IDS_MERGE_ADDED_LINE", string.Empty);
+                    // If a line carries both tags, it is shown in blue, with both tags stripped.
                     this.previewRichTextBox.SelectionColor = Color.Blue;
                 }
 

@@ -485,8 +485,14 @@ namespace Autodesk.Ace.AceMigrationUtil
                 // each catch. In that case the cancel handler closes the dialog itself.
                 ProcessFinished();
             }
+            catch (ThreadAbortException)
+            {
+            }
             catch (Exception)
             {
+                // A failure while walking the settings still closes the dialog, so the migration
+                // does not hang open.
+                ProcessFinished();
             }
         }
 

@@ -176,6 +176,8 @@ namespace Autodesk.Ace.AceMigrationUtil
                                 reviewTextBox.Font.Size, FontStyle.Bold);
                             reviewTextBox.AppendText(string.Format(CultureInfo.CurrentCulture,
                                 "{0}\r\n\r\n", migrationItem));
+                            // Back to the box's own font for the process lines that follow.
+                            reviewTextBox.SelectionFont = reviewTextBox.Font;
                             isFirst = false;
                         }
 
