@@ -21,7 +21,7 @@ namespace Autodesk.Ace.AceMigrationUtil
         {
             InitializeComponent();
             // The window title gets a shortened form of the destination path.
-            this.Text += (" " + Common.SquishPath(dstFile, 60, 38, 22));
+            this.Text += (" " + Common.SquishPath(dstFile, Common.DISPLAY_PATH_LEN, 38, 22));
             SetPreviewTextBox(previewText);
         }
 

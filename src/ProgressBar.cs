@@ -257,9 +257,9 @@ namespace Autodesk.Ace.AceMigrationUtil
                 // Same order as ShowProgress: Maximum first, then Value.
                 this.processProgressBar.Maximum = totalStep;
                 this.processProgressBar.Value = currentStep;
-                this.fromFileLabel.Text = Common.SquishPath(source, 60, 38, 22);
+                this.fromFileLabel.Text = Common.SquishPath(source, Common.DISPLAY_PATH_LEN, 38, 22);
                 this.fromFileLabel.Refresh();
-                this.toFileLabel.Text = Common.SquishPath(dest, 60, 38, 22);
+                this.toFileLabel.Text = Common.SquishPath(dest, Common.DISPLAY_PATH_LEN, 38, 22);
                 this.toFileLabel.Refresh();
             }
         }
@@ -524,8 +524,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             // pause the processing while the user decides.
             m_waitEvent.Reset();
 
-            // 6 means the user chose Yes.
-            if (TaskDlg.Show(this, "AceMigrationUtil.CancelMigration") != 6)
+            if (TaskDlg.Show(this, "AceMigrationUtil.CancelMigration") != (int)DialogResult.Yes)
             {
                 // Declining still records the abort message on a running database merge. This is
                 // the path taken when ExecuteDBProcess reports a failure.

@@ -258,7 +258,7 @@ namespace Autodesk.Ace.AceMigrationUtil
         /// </summary>
         private void helpButton_Click(object sender, EventArgs e)
         {
-            Application.InvokeHelp("ADMACE_7_0.chm", "migration_review_dialog");
+            Application.InvokeHelp(Common.ACEHELPFILENAME, "migration_review_dialog");
         }
 
         /// <summary>
