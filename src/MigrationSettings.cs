@@ -642,7 +642,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             m_wdEnvItemMap.Clear();
 
             // Go through the new Map with only the affected plugins from WD env file 
-            IDictionaryEnumerator envItemEnumerator = (IDictionaryEnumerator)m_rollBackEntryMap.GetEnumerator();
+            IDictionaryEnumerator envItemEnumerator = m_rollBackEntryMap.GetEnumerator();
 
             while (envItemEnumerator.MoveNext())
             {
@@ -715,7 +715,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             
             StringBuilder itemsWithEnvPath = new StringBuilder();
 
-            IDictionaryEnumerator envItemEnumerator = (IDictionaryEnumerator)m_wdEnvItemMap.GetEnumerator();
+            IDictionaryEnumerator envItemEnumerator = m_wdEnvItemMap.GetEnumerator();
             
             while (envItemEnumerator.MoveNext())
             {
@@ -896,7 +896,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             Version version = new Version();
 
             // Iterate through the stored Map to save latest options to XML
-            IDictionaryEnumerator enumerator = (IDictionaryEnumerator)Instance.SettingData.GetEnumerator();
+            IDictionaryEnumerator enumerator = Instance.SettingData.GetEnumerator();
             version.VersionName = ProductInfo.SelectedProduct; 
             version.Selected = true;
 
@@ -905,7 +905,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                 EntriesInfo entriesInfo = enumerator.Value as EntriesInfo;
                 if (entriesInfo != null)
                 {
-                    IDictionaryEnumerator entryEnumerator = (IDictionaryEnumerator)entriesInfo.entryData.GetEnumerator();
+                    IDictionaryEnumerator entryEnumerator = entriesInfo.entryData.GetEnumerator();
                     Entries entries = new Entries();
                     entries.EntriesName = entriesInfo.name;
                     entries.CopyType = entriesInfo.copyType.ToString();
@@ -1163,7 +1163,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 
         public void UpdateProcessWithWdEnvCustomizedPaths(bool isFixedPath)
         {
-            IDictionaryEnumerator enumerator = (IDictionaryEnumerator)m_wdEnvItemMap.GetEnumerator();
+            IDictionaryEnumerator enumerator = m_wdEnvItemMap.GetEnumerator();
 
             while (enumerator.MoveNext())
             {
@@ -1302,7 +1302,7 @@ namespace Autodesk.Ace.AceMigrationUtil
         {
             if (m_rollBackEntryMap == null || m_rollBackEntryMap.Count == 0) return;
 
-            IDictionaryEnumerator enumerator = (IDictionaryEnumerator)m_rollBackEntryMap.GetEnumerator();
+            IDictionaryEnumerator enumerator = m_rollBackEntryMap.GetEnumerator();
 
             while (enumerator.MoveNext())
             {
@@ -1385,7 +1385,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             ArrayList alProcess = new ArrayList();
 
             EntriesInfo entriesInfo = MigrationSettings.Instance.SettingData[entriesName];
-            IDictionaryEnumerator entryEnumerator = (IDictionaryEnumerator)entriesInfo.entryData.GetEnumerator();
+            IDictionaryEnumerator entryEnumerator = entriesInfo.entryData.GetEnumerator();
 
             while (entryEnumerator.MoveNext())
             {
@@ -1404,7 +1404,7 @@ namespace Autodesk.Ace.AceMigrationUtil
         public string GetEntryName(string entriesName, int index)
         {
             EntriesInfo entriesInfo = MigrationSettings.Instance.SettingData[entriesName];
-            IDictionaryEnumerator entryEnumerator = (IDictionaryEnumerator)entriesInfo.entryData.GetEnumerator();
+            IDictionaryEnumerator entryEnumerator = entriesInfo.entryData.GetEnumerator();
             int count = 0;
             while (entryEnumerator.MoveNext())
             {
@@ -1441,7 +1441,7 @@ namespace Autodesk.Ace.AceMigrationUtil
         public string GetExtensions(string entriesName)
         {
             EntriesInfo entriesInfo = MigrationSettings.Instance.SettingData[entriesName];
-            IDictionaryEnumerator entryEnumerator = (IDictionaryEnumerator)entriesInfo.entryData.GetEnumerator();
+            IDictionaryEnumerator entryEnumerator = entriesInfo.entryData.GetEnumerator();
             string ext = string.Empty;
             while (entryEnumerator.MoveNext())
             {
@@ -1469,7 +1469,7 @@ namespace Autodesk.Ace.AceMigrationUtil
         public string GetAliasForPath(Dictionary<string, string> productPaths, string path)
         {
             if (string.IsNullOrEmpty(path)) return string.Empty;
-            IDictionaryEnumerator enumerator = (IDictionaryEnumerator)productPaths.GetEnumerator();
+            IDictionaryEnumerator enumerator = productPaths.GetEnumerator();
             while (enumerator.MoveNext())
             {
                 // The first dictionary value found inside the path wins, in the dictionary's
@@ -1521,13 +1521,13 @@ namespace Autodesk.Ace.AceMigrationUtil
         /// </summary>
         private void RemoveInValidProcesses()
         {
-            IDictionaryEnumerator enumerator = (IDictionaryEnumerator)m_entriesMap.GetEnumerator();
+            IDictionaryEnumerator enumerator = m_entriesMap.GetEnumerator();
             while (enumerator.MoveNext())
             {
                 EntriesInfo entriesInfo = enumerator.Value as EntriesInfo;
                 if (entriesInfo != null)
                 {
-                    IDictionaryEnumerator entryEnumerator = (IDictionaryEnumerator)entriesInfo.entryData.GetEnumerator();
+                    IDictionaryEnumerator entryEnumerator = entriesInfo.entryData.GetEnumerator();
 
                     while (entryEnumerator.MoveNext())
                     {

@@ -372,7 +372,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             // bar's total, then run them.
             try
             {
-                IDictionaryEnumerator enumerator = (IDictionaryEnumerator)MigrationSettings.Instance.SettingData.GetEnumerator();
+                IDictionaryEnumerator enumerator = MigrationSettings.Instance.SettingData.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
                     // if current item is not selected, discard it.
@@ -381,7 +381,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                     {
                         // count total task which needs process
                         int totalStep = 0;
-                        IDictionaryEnumerator entityEnumerator = (IDictionaryEnumerator)entriesInfo.entryData.GetEnumerator();
+                        IDictionaryEnumerator entityEnumerator = entriesInfo.entryData.GetEnumerator();
                         while (entityEnumerator.MoveNext())
                         {
                             // if current item is selected, then goto next, 

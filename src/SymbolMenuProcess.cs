@@ -191,7 +191,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                     // Ids match only on exact line text after trimming.
                     MenuInfo destMenuInfo = destMenuFile.menuTable[sourceId] as MenuInfo;
                     // Compare menu line by menu line
-                    IDictionaryEnumerator commands = (IDictionaryEnumerator)sourceMenuInfo.commandTable.GetEnumerator();
+                    IDictionaryEnumerator commands = sourceMenuInfo.commandTable.GetEnumerator();
                     while (commands.MoveNext())
                     {
                         string command = commands.Key.ToString();
@@ -546,7 +546,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             }
 
             // mark command contents of current entry.
-            IDictionaryEnumerator commandEnumerator = (IDictionaryEnumerator)menuLine.commandTable.GetEnumerator();
+            IDictionaryEnumerator commandEnumerator = menuLine.commandTable.GetEnumerator();
             while (commandEnumerator.MoveNext())
             {
                 CommandInfo commandInfo = commandEnumerator.Value as CommandInfo;
