@@ -182,10 +182,10 @@ namespace Autodesk.Ace.AceMigrationUtil
             Version defaultVersion = m_defaultSettings.Versions[0] as Version;
             if (defaultVersion == null) return;
 
-            // IsFirstRun decides when the entry defaults are captured. This happens for the first
+            // isFirstRun decides when the entry defaults are captured. This happens for the first
             // file of an entry, after any file whose destination is missing, and for every file
             // that creates its destination folder.
-            bool IsFirstRun = true;
+            bool isFirstRun = true;
 
             foreach (Entries entries in defaultVersion.AllEntries)
             {
@@ -195,8 +195,8 @@ namespace Autodesk.Ace.AceMigrationUtil
                 foreach (Entry entry in entries.AllEntry)
                 {
                     EntryInfo entryInfo = new EntryInfo();
-                    IsFirstRun = true;
-                    ArrayList FileProcesslist = new ArrayList();
+                    isFirstRun = true;
+                    ArrayList fileProcessList = new ArrayList();
                     foreach (FileInformation file in entry.Files)
                     {
                         try
@@ -242,7 +242,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                                     //if there exists registry entry - resolve product root flag does not matter - the dest can only be from current AEW
                                     if (m_currentProductPath.Count != 0)
                                     {
-                                        file.Destination.Path = ProductInfo.GetRootRegistryValue(ProductInfo.CurrentProductInfo.registryProductRootKey, file.Source.RegistryKey,false); ;
+                                        file.Destination.Path = ProductInfo.GetRootRegistryValue(ProductInfo.CurrentProductInfo.registryProductRootKey, file.Source.RegistryKey,false);
                                         if (!file.Destination.Path.EndsWith("\\")) file.Destination.Path = file.Destination.Path + "\\";
                                         entryInfo.destinationRegistryKey = file.Destination.RegistryKey;
 
@@ -272,7 +272,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                                 destFile = Path.Combine(file.Destination.Path, file.Destination.Filename);
                             }
 
-                            if (IsFirstRun || file.CreateDestFolder)
+                            if (isFirstRun || file.CreateDestFolder)
                             {
                                 //default Path
                                 if (!string.IsNullOrEmpty(file.Source.DefaultPath))
@@ -307,14 +307,14 @@ namespace Autodesk.Ace.AceMigrationUtil
                                     entryInfo.defaultCopyMergeOption = file.CopyMergeOption;
                                     entryInfo.defaultOverwrite = file.Overwrite;
                                 }
-                                IsFirstRun = false;
+                                isFirstRun = false;
                             }
 
                             // A missing destination file skips the file unless its path was
                             // customised. It also makes the next file recapture the defaults.
                             if (!Common.FileExisted(destFile))
                             {
-                                IsFirstRun = true;
+                                isFirstRun = true;
                                 if (!file.CustomizedPath) continue;
                             }
                             if (!Common.FileExisted(srcFile))
@@ -326,7 +326,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                             }
                             if (!m_isCustom)
                             {
-                                FileProcess FileProcess = CreateProcess( copyType,
+                                FileProcess fileProcess = CreateProcess( copyType,
                                     entry.ProcessType,
                                     file.CopyMergeOption,
                                     srcFile,
@@ -338,21 +338,21 @@ namespace Autodesk.Ace.AceMigrationUtil
                                     file.OtherOptions,
                                     entryInfo.defaultSource,
                                     entryInfo.defaultDest,
-                                    ref FileProcesslist);
+                                    ref fileProcessList);
                                 // Merge jobs on paths that were not customised are dropped from
                                 // the list when either file fails content validation. The settings
                                 // below are still applied to the dropped object.
-                                if (FileProcess != null && FileProcess.CopyMergeOption.Equals("IDS_OPTION_MERGE") && !file.CustomizedPath)
+                                if (fileProcess != null && fileProcess.CopyMergeOption.Equals("IDS_OPTION_MERGE") && !file.CustomizedPath)
                                 {
-                                    if (!FileProcess.ValidateContent(srcFile, true) || !FileProcess.ValidateContent(destFile, false))
-                                        FileProcesslist.Remove(FileProcess);
+                                    if (!fileProcess.ValidateContent(srcFile, true) || !fileProcess.ValidateContent(destFile, false))
+                                        fileProcessList.Remove(fileProcess);
                                 }
-                                if (FileProcess != null)
+                                if (fileProcess != null)
                                 {
-                                    FileProcess.CustomizedExtension = file.CustomizedExtension;
+                                    fileProcess.CustomizedExtension = file.CustomizedExtension;
                                     // Processes with a customised extension start hidden until an
                                     // environment override makes them visible.
-                                    FileProcess.Visible = string.IsNullOrEmpty(file.CustomizedExtension) ? true : false;
+                                    fileProcess.Visible = string.IsNullOrEmpty(file.CustomizedExtension) ? true : false;
                                 }
                             }
 
@@ -368,7 +368,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                     // In custom mode nothing starts selected.
                     entryInfo.selected = m_isCustom ? false : entry.Selected;
                     entryInfo.processType = entry.ProcessType;
-                    entryInfo.processes = FileProcesslist;
+                    entryInfo.processes = fileProcessList;
                     entryInfo.extensions = entry.ExtSupported;
                     entryInfo.name = entry.EntryName;
                     entryInfo.defineInWdEnv = entry.DefineInWdEnv;
@@ -437,9 +437,9 @@ namespace Autodesk.Ace.AceMigrationUtil
                             entriesInfo.entryData.Add(entry.EntryName, entryInfo);
                         }
 
-                        ArrayList FileProcesslist = entryInfo.processes;
+                        ArrayList fileProcessList = entryInfo.processes;
                         // As in the first pass, each entry captures its own defaults.
-                        IsFirstRun = true;
+                        isFirstRun = true;
 
                         entryInfo.selected = m_isCustom ? false : entry.Selected;
                         entryInfo.processType = entry.ProcessType;
@@ -452,7 +452,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                         {
                             // The overlay rebuilds the process list from scratch, reusing the same
                             // list object.
-                            if (FileProcesslist != null) FileProcesslist.Clear();
+                            if (fileProcessList != null) fileProcessList.Clear();
 
                             foreach (FileInformation file in entry.Files)
                             {
@@ -482,7 +482,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                                 string srcFile = Path.Combine(file.Source.Path, file.Source.Filename);
                                 string destFile = Path.Combine(file.Destination.Path, file.Destination.Filename);
 
-                                if (IsFirstRun)
+                                if (isFirstRun)
                                 {
                                     entryInfo.defaultSource = file.Source.Path;
                                     if (!entryInfo.defaultSource.EndsWith("\\")) entryInfo.defaultSource += "\\";
@@ -495,14 +495,14 @@ namespace Autodesk.Ace.AceMigrationUtil
                                         entryInfo.defaultCopyMergeOption = file.CopyMergeOption;
                                         entryInfo.defaultOverwrite = file.Overwrite;
                                     }
-                                    IsFirstRun = false;
+                                    isFirstRun = false;
                                 }
 
                                 // Overlay files are kept only when both ends exist, unlike the
                                 // base pass, which can keep customised paths with missing files.
                                 if (!Common.FileExisted(destFile) || !Common.FileExisted(srcFile))
                                 {
-                                    IsFirstRun = true;
+                                    isFirstRun = true;
                                     continue;
                                 }
 
@@ -520,7 +520,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                                     file.OtherOptions,
                                     srcFile,
                                     destFile,
-                                    ref FileProcesslist);
+                                    ref fileProcessList);
                                 if (entry.FirstFound) break;
                             }
                         }   
@@ -751,7 +751,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             string defaultDestination,
             ref ArrayList processes)
         {
-            ProcessFactory WdProcessFactory = new ProcessFactory(source,
+            ProcessFactory processFactory = new ProcessFactory(source,
                 destination,
                 overwrite,
                 processType,
@@ -764,17 +764,17 @@ namespace Autodesk.Ace.AceMigrationUtil
                 defaultSource,
                 defaultDestination);
 
-            if (WdProcessFactory == null) return null;
+            if (processFactory == null) return null;
 
             // Create the processor
-            FileProcess attribute = WdProcessFactory.CreateProcessByType(processType);
+            FileProcess process = processFactory.CreateProcessByType(processType);
 
-            if (attribute == null) return null;
+            if (process == null) return null;
 
             // Add new process to the list
-            processes.Add(attribute);
+            processes.Add(process);
 
-            return attribute;
+            return process;
         }
 
         /// <summary>
@@ -849,7 +849,7 @@ namespace Autodesk.Ace.AceMigrationUtil
             string defaultSource,
             string defaultDestination)
         {
-            ArrayList FileProcesslist = new ArrayList();
+            ArrayList fileProcessList = new ArrayList();
             // The process is built in a scratch list first, so a failed creation leaves the
             // entry's list untouched.
             if (CreateProcess(copyType, processType, copyMergeOption,
@@ -858,14 +858,14 @@ namespace Autodesk.Ace.AceMigrationUtil
                 firstFound,
                 isBackup, otherOptions,
                 defaultSource, defaultDestination,
-                ref FileProcesslist) == null)
+                ref fileProcessList) == null)
                 return false;
 
             // Add the process to the map
             EntriesInfo curEntriesInfo = m_entriesMap[entriesName];
             EntryInfo curEntryInfo = curEntriesInfo.entryData[entryName];
             if (curEntryInfo == null) return false;
-            curEntryInfo.processes.AddRange(FileProcesslist);
+            curEntryInfo.processes.AddRange(fileProcessList);
 
             return true;
         }
@@ -889,7 +889,7 @@ namespace Autodesk.Ace.AceMigrationUtil
         private Settings ExportSettings()
         {
             // The Settings root object
-            Settings MigrationSettings = new Settings();
+            Settings settings = new Settings();
 
             // Although we'll only ever have one version, the entire structure including the VersionName node is still necessary
             // It'll allow future expandabilty 
@@ -954,10 +954,10 @@ namespace Autodesk.Ace.AceMigrationUtil
                             }
                             else
                             {
-                                foreach(FileProcess FileProcess in entryInfo.processes)
+                                foreach(FileProcess fileProcess in entryInfo.processes)
                                 {
                                     FileInformation file = new FileInformation();
-                                    if (FileProcess == null || !FileProcess.IsValid)
+                                    if (fileProcess == null || !fileProcess.IsValid)
                                     {
                                         file.CopyMergeOption = entryInfo.defaultCopyMergeOption;
                                         file.Overwrite = entryInfo.defaultOverwrite;
@@ -982,25 +982,25 @@ namespace Autodesk.Ace.AceMigrationUtil
                                         // Invalid processes with unreadable paths are saved as
                                         // defaults only. Other invalid processes are saved from
                                         // their current paths below.
-                                        if(FileProcess == null || Common.HasIllegalCharacter(FileProcess.Source) || Common.HasIllegalCharacter(FileProcess.Destination))
+                                        if(fileProcess == null || Common.HasIllegalCharacter(fileProcess.Source) || Common.HasIllegalCharacter(fileProcess.Destination))
                                         {
                                             entry.Files.Add(file);
                                             continue;
                                         }
                                     }
 
-                                    string desComDir = Common.GetDirectory(FileProcess.Destination);
+                                    string desComDir = Common.GetDirectory(fileProcess.Destination);
 
-                                    string origDir = Common.GetDirectory(FileProcess.Source);
+                                    string origDir = Common.GetDirectory(fileProcess.Source);
 
-                                    file.CopyMergeOption = FileProcess.CopyMergeOption;
-                                    file.Overwrite = FileProcess.Overwrite;
+                                    file.CopyMergeOption = fileProcess.CopyMergeOption;
+                                    file.Overwrite = fileProcess.Overwrite;
                                     file.CreateDestFolder = entryInfo.createDestFolder;
                                     string wdEnvPath = GetWdEnvPath(entryInfo.name,m_currentWdEnv);
 
-                                    if (!string.IsNullOrEmpty(FileProcess.CustomizedExtension))
+                                    if (!string.IsNullOrEmpty(fileProcess.CustomizedExtension))
                                     {
-                                        file.CustomizedExtension = FileProcess.CustomizedExtension;
+                                        file.CustomizedExtension = fileProcess.CustomizedExtension;
                                     }
 
                                     // A destination on the environment path is saved with the
@@ -1024,19 +1024,19 @@ namespace Autodesk.Ace.AceMigrationUtil
                                     // is saved as the fallback.
                                     if (string.IsNullOrEmpty(file.Destination.Path))
                                     {
-                                        file.Destination.DefaultPath = this.GetAliasForPath(m_currentProductPath, Common.GetDirectory(FileProcess.DefaultDestination));
+                                        file.Destination.DefaultPath = this.GetAliasForPath(m_currentProductPath, Common.GetDirectory(fileProcess.DefaultDestination));
                                     }
                                     if (string.IsNullOrEmpty(file.Source.Path))
                                     {
-                                        file.Source.DefaultPath = this.GetAliasForPath(m_selectedProductPath, Common.GetDirectory(FileProcess.DefaultSource));
+                                        file.Source.DefaultPath = this.GetAliasForPath(m_selectedProductPath, Common.GetDirectory(fileProcess.DefaultSource));
                                     }
-                                    if (!string.IsNullOrEmpty(Path.GetFileName(FileProcess.Destination)))
+                                    if (!string.IsNullOrEmpty(Path.GetFileName(fileProcess.Destination)))
                                     {
-                                        file.Destination.Filename = Path.GetFileName(FileProcess.Destination);
+                                        file.Destination.Filename = Path.GetFileName(fileProcess.Destination);
                                     }
-                                    if (!string.IsNullOrEmpty(Path.GetFileName(FileProcess.Source)))
+                                    if (!string.IsNullOrEmpty(Path.GetFileName(fileProcess.Source)))
                                     {
-                                        file.Source.Filename = Path.GetFileName(FileProcess.Source);
+                                        file.Source.Filename = Path.GetFileName(fileProcess.Source);
                                     }
 
                                     // A registry key replaces the literal path, and the path is
@@ -1053,7 +1053,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                                         file.Source.Path = null;
                                     }
 
-                                    DefaultCatalogDBProcess def = FileProcess as DefaultCatalogDBProcess;
+                                    DefaultCatalogDBProcess def = fileProcess as DefaultCatalogDBProcess;
                                     if(def != null)
                                     {
                                         // The options are joined with ";" and the last one has no
@@ -1073,22 +1073,21 @@ namespace Autodesk.Ace.AceMigrationUtil
                 }
             }
 
-            MigrationSettings.Versions.Add(version);
+            settings.Versions.Add(version);
 
-            return MigrationSettings;
+            return settings;
         }
 
         public void SaveSettingsToFile(string path)
         {
-            Settings MigrationSettings = ExportSettings();
+            Settings settings = ExportSettings();
 
-            FileStream file = null;
             XmlSerializer serializer = new XmlSerializer(typeof(Settings));
             
             // FileMode.Create truncates an existing file, so the saved file holds exactly one
             // version, the selected product.
-            file = new FileStream(path, System.IO.FileMode.Create, FileAccess.Write);
-            serializer.Serialize(file, MigrationSettings);
+            FileStream file = new FileStream(path, System.IO.FileMode.Create, FileAccess.Write);
+            serializer.Serialize(file, settings);
             file.Close();
 
         }

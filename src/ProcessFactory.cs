@@ -47,7 +47,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 
             // The order must match the target constructor's parameter order exactly. Three bools
             // sit side by side, so a reordering still binds without error.
-            object[] objArry = new object[]{ this.m_source,
+            object[] arguments = new object[]{ this.m_source,
                                              this.m_destination,
                                              this.m_overwrite,
                                              this.m_processType,
@@ -64,13 +64,13 @@ namespace Autodesk.Ace.AceMigrationUtil
             // This returns null when no such type exists. `as` also gives null when the type is
             // not a FileProcess. A matching type with no fitting constructor throws instead.
             FileProcess process = assembly.CreateInstance(fullName, true,
-                BindingFlags.CreateInstance, null, objArry, null, null) as FileProcess;
+                BindingFlags.CreateInstance, null, arguments, null, null) as FileProcess;
             // Unknown or unrelated type names fall back to the base FileProcess with the same
             // arguments.
             if (null == process)
             {
                 process = assembly.CreateInstance("Autodesk.Ace.AceMigrationUtil.FileProcess", true,
-                    BindingFlags.CreateInstance, null, objArry, null, null) as FileProcess;
+                    BindingFlags.CreateInstance, null, arguments, null, null) as FileProcess;
             }
             return process;
         }
