@@ -170,25 +170,25 @@ namespace Autodesk.Ace.AceMigrationUtil
                 return false;
             }
 
-            string tempPath = string.Empty;
+            string productPath = string.Empty;
             int index = path.IndexOf("%");
 
             // if index > -1, indicating user defined path
             // For example: %Cadence%\asddfs
             if (index > -1)
             {
-                int index1 = path.LastIndexOf("%");
-                // For "%ABC%\lib": index 0, index1 4, envKey "%ABC%", and the remainder "lib",
+                int lastIndex = path.LastIndexOf("%");
+                // For "%ABC%\lib": index 0, lastIndex 4, envKey "%ABC%", and the remainder "lib",
                 // with the separator after the closing '%' skipped. "%ABC%" alone leaves "".
-                string envKey = path.Substring(index, index1 - index + 1);
-                string tempString2 = path.Substring(index1 + 1).TrimStart('\\');
+                string envKey = path.Substring(index, lastIndex - index + 1);
+                string remainder = path.Substring(lastIndex + 1).TrimStart('\\');
 
                 // get product path and remove variables from path
-                if (MigrationSettings.Instance.SelectedProductPaths.TryGetValue(envKey, out tempPath))
+                if (MigrationSettings.Instance.SelectedProductPaths.TryGetValue(envKey, out productPath))
                 {
                     // Only paths built from a product variable are lower-cased. A variable with no
                     // selected product path, such as a user's own, stays in the path as written.
-                    path = System.IO.Path.Combine(tempPath, tempString2).ToLower(System.Globalization.CultureInfo.CurrentCulture);
+                    path = System.IO.Path.Combine(productPath, remainder).ToLower(System.Globalization.CultureInfo.CurrentCulture);
                 }
             }
 

@@ -175,14 +175,14 @@ namespace Autodesk.Ace.AceMigrationUtil {
     /// </summary>
     private static string GetAppInstallDir(string rootRegKey) {
       RegistryKey productRootKey = Registry.LocalMachine.OpenSubKey(rootRegKey);
-      object regKey = productRootKey.GetValue("ACADLocation");
-      if (regKey == null)
-        regKey = productRootKey.GetValue("Location");
+      object regVal = productRootKey.GetValue("ACADLocation");
+      if (regVal == null)
+        regVal = productRootKey.GetValue("Location");
       if (productRootKey != null)
         productRootKey.Close();
-      if (regKey == null)
+      if (regVal == null)
         return string.Empty;
-      string appFolder = regKey.ToString();
+      string appFolder = regVal.ToString();
       if (!appFolder.EndsWith("\\", System.StringComparison.CurrentCultureIgnoreCase))
         appFolder = appFolder + "\\";
       return appFolder;
@@ -235,13 +235,13 @@ namespace Autodesk.Ace.AceMigrationUtil {
     private static string GetRoamableRootFolder(string rootRegKey) {
       try {
         RegistryKey productRootKey = Registry.CurrentUser.OpenSubKey(ProductInfo.StripWOWFromCURegKey(rootRegKey));
-        object regKey = productRootKey != null ? productRootKey.GetValue("RoamableRootFolder") : null;
+        object regVal = productRootKey != null ? productRootKey.GetValue("RoamableRootFolder") : null;
         if (productRootKey != null)
           productRootKey.Close();
-        if (regKey == null) {
+        if (regVal == null) {
           return ProductInfo.GetAppInstallDir(rootRegKey);
         } else {
-          string appFolder = regKey.ToString();
+          string appFolder = regVal.ToString();
           if (!appFolder.EndsWith("\\", System.StringComparison.CurrentCultureIgnoreCase))
             appFolder = appFolder + "\\";
           return appFolder;
@@ -254,13 +254,13 @@ namespace Autodesk.Ace.AceMigrationUtil {
     private static string GetLocalRootFolder(string rootRegKey) {
       try {
         RegistryKey productRootKey = Registry.CurrentUser.OpenSubKey(ProductInfo.StripWOWFromCURegKey(rootRegKey));
-        object regKey = productRootKey.GetValue("LocalRootFolder");
+        object regVal = productRootKey.GetValue("LocalRootFolder");
         if (productRootKey != null)
           productRootKey.Close();
-        if (regKey == null) {
+        if (regVal == null) {
           return string.Empty;
         } else {
-          string appFolder = regKey.ToString();
+          string appFolder = regVal.ToString();
           if (!appFolder.EndsWith("\\", System.StringComparison.CurrentCultureIgnoreCase))
             appFolder = appFolder + "\\";
           return appFolder;
@@ -382,7 +382,7 @@ namespace Autodesk.Ace.AceMigrationUtil {
           return libraryFolder;
       }
       //if all else failed we just search the path for the Libs folder
-      return libraryFolder = ProductInfo.FindFirstDefaultSupportFile(true, "Libs", rootRegKey);
+      return ProductInfo.FindFirstDefaultSupportFile(true, "Libs", rootRegKey);
     }
 
     private static string GetCatalogsDir(string aeDataFolder, string rootRegKey, string productVersion) {
@@ -418,17 +418,17 @@ namespace Autodesk.Ace.AceMigrationUtil {
     /// Reads the default (unnamed) value of the Profiles key, which holds the active profile name;
     /// empty when missing.
     /// </summary>
-    public static string GetDefaultProfile(string RootRegKey) {
+    public static string GetDefaultProfile(string rootRegKey) {
       try {
-        RegistryKey productRootKey = Registry.CurrentUser.OpenSubKey(ProductInfo.StripWOWFromCURegKey(RootRegKey) + @"\Profiles");
-        string temp = string.Empty;
+        RegistryKey productRootKey = Registry.CurrentUser.OpenSubKey(ProductInfo.StripWOWFromCURegKey(rootRegKey) + @"\Profiles");
+        string profileName = string.Empty;
         if (productRootKey != null) {
           //need a null check because object is returned null if there is no value in profile
           if (productRootKey.GetValue("") != null)
-            temp = productRootKey.GetValue("").ToString();
+            profileName = productRootKey.GetValue("").ToString();
           productRootKey.Close();
         }
-        return temp;
+        return profileName;
       } catch {
         return string.Empty;
       }
