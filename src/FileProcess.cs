@@ -582,16 +582,16 @@ namespace Autodesk.Ace.AceMigrationUtil
                 {
                     foreach (string folder in srcSubFolder)
                     {
-                        string srcSubFolder2 = Path.Combine(srcFolder, Path.GetFileName(folder));
-                        string dstFolder2 = Path.Combine(dstFolder, Path.GetFileName(folder));
-                        if (!Directory.Exists(dstFolder2))
+                        string srcChildFolder = Path.Combine(srcFolder, Path.GetFileName(folder));
+                        string dstChildFolder = Path.Combine(dstFolder, Path.GetFileName(folder));
+                        if (!Directory.Exists(dstChildFolder))
                         {
-                            Directory.CreateDirectory(dstFolder2);
+                            Directory.CreateDirectory(dstChildFolder);
                         }
 
                         // The recursive call catches its own errors, so a failure in one subtree
                         // does not stop its siblings. m_errMsg keeps only the last message.
-                        CopyFolder(srcSubFolder2, dstFolder2, searchPattern, isOverwrite);
+                        CopyFolder(srcChildFolder, dstChildFolder, searchPattern, isOverwrite);
                     }
                 }
             }

@@ -33,10 +33,10 @@ namespace Autodesk.Ace.AceMigrationUtil
         /// </summary>
         /// <param name="line">The line.</param>
         /// <returns>true if it's comment; otherwise, false.</returns>
-        protected override bool IsComment(string comment)
+        protected override bool IsComment(string line)
         {
             // Lines starting with ';' are comments and are skipped during the comparison.
-            return comment.StartsWith(";");
+            return line.StartsWith(";");
         }
 
         /// <summary>

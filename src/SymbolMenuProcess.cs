@@ -262,9 +262,9 @@ namespace Autodesk.Ace.AceMigrationUtil
                     // file.
                     while (index < mergedSourceText.Count && !mergedSourceText[index].StartsWith("**M"))
                     {
-                        string[] tempStrings = mergedSourceText[index].Split('|');
+                        string[] destStrings = mergedSourceText[index].Split('|');
                         // No menu line, continue finding next.
-                        if (tempStrings.Length != 3)
+                        if (destStrings.Length != 3)
                         {
                             index++;
                             continue;
@@ -278,7 +278,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                                 continue;
                             }
                             //Find the matched line.
-                            if (sourceStrings[2].Equals(tempStrings[2], StringComparison.CurrentCultureIgnoreCase))
+                            if (sourceStrings[2].Equals(destStrings[2], StringComparison.CurrentCultureIgnoreCase))
                             {
                                 // The destination line with the same command (third field,
                                 // ignoring case) is replaced by the source line plus the marker.
@@ -301,12 +301,12 @@ namespace Autodesk.Ace.AceMigrationUtil
                 {
                     // If the Id isn't existed in current file, add the menu lines after previous id entry.
                     string previousId = markForChangeEnumerator.Key.ToString().Replace("**M", "");
-                    int tempIndex = 0;
+                    int digitCount = 0;
                     // This reads the digits after "**M". "**M100=*STANDARD" gives "100", and
                     // existingId becomes 100.
-                    for (tempIndex = 0; tempIndex < previousId.Length; tempIndex++)
+                    for (digitCount = 0; digitCount < previousId.Length; digitCount++)
                     {
-                        if (!Char.IsNumber(previousId, tempIndex))
+                        if (!Char.IsNumber(previousId, digitCount))
                         {
                             break;
                         }
@@ -315,9 +315,9 @@ namespace Autodesk.Ace.AceMigrationUtil
                     int existingId = -1;
                     // With no leading digits, existingId stays -1 and the new group is appended at
                     // the end of the file.
-                    if (tempIndex > 0)
+                    if (digitCount > 0)
                     {
-                        existingId = Convert.ToInt32(previousId.Substring(0, tempIndex));
+                        existingId = Convert.ToInt32(previousId.Substring(0, digitCount));
                     }
 
                     do
@@ -343,31 +343,31 @@ namespace Autodesk.Ace.AceMigrationUtil
                     } while (index < 0);
 
                     // goto end of file, otherwise after previous id line.
-                    int tempCount = mergedSourceText.Count - 1;
+                    int insertIndex = mergedSourceText.Count - 1;
                     // When such a line was found, insertion goes after the last line of its group.
                     // The group ends before the next "**M" or ";**M" line.
                     if (index > -1)
                     {
-                        tempCount = index + 1;
-                        for (; tempCount < mergedSourceText.Count; tempCount++)
+                        insertIndex = index + 1;
+                        for (; insertIndex < mergedSourceText.Count; insertIndex++)
                         {
                             // find next id line
-                            if (mergedSourceText[tempCount].StartsWith("**M") ||
-                                mergedSourceText[tempCount].StartsWith(";**M"))
+                            if (mergedSourceText[insertIndex].StartsWith("**M") ||
+                                mergedSourceText[insertIndex].StartsWith(";**M"))
                             {
                                 break;
                             }
                         }
                         // goto end of this id entry.
-                        tempCount--;
+                        insertIndex--;
                     }
 
                     // add new menu line at the end of this id entry.
                     foreach (string text in markedMenu.addedContentList)
                     {
-                        // The pre-increment inserts after tempCount. Starting from Count - 1, the
+                        // The pre-increment inserts after insertIndex. Starting from Count - 1, the
                         // first line is appended at the end of the file.
-                        mergedSourceText.Insert(++tempCount, text + " IDS_MERGE_ADDED_LINE");
+                        mergedSourceText.Insert(++insertIndex, text + " IDS_MERGE_ADDED_LINE");
                     }
                 }
             }
@@ -403,34 +403,34 @@ namespace Autodesk.Ace.AceMigrationUtil
 
                 MenuInfo menu;
                 bool isInfoInRange = true;
-                string tempString = string.Empty;
+                string currentLine = string.Empty;
                 do
                 {
                     // When the inner loop stopped on an id line, that line is already in
-                    // tempString. It is not read again, so the id is not lost.
-                    if (!tempString.StartsWith("**M"))
+                    // currentLine. It is not read again, so the id is not lost.
+                    if (!currentLine.StartsWith("**M"))
                     {
-                        tempString = sr.ReadLine().Trim();
+                        currentLine = sr.ReadLine().Trim();
                     }
                     // New id line or get an available line.
-                    if (!IsComment(tempString) && tempString.StartsWith("**M"))
+                    if (!IsComment(currentLine) && currentLine.StartsWith("**M"))
                     {
                         // create new id entry.
                         menu = new MenuInfo();
-                        menu.id = tempString;
+                        menu.id = currentLine;
                         // record that if this line is an id line
                         isInfoInRange = true;
                         // go to next line
                         while (!sr.EndOfStream)
                         {
-                            tempString = sr.ReadLine().Trim();
-                            if (tempString == null || tempString.StartsWith("**M"))
+                            currentLine = sr.ReadLine().Trim();
+                            if (currentLine == null || currentLine.StartsWith("**M"))
                             {
                                 break;
                             }
 
                             // discard comments and empty line.
-                            if (IsComment(tempString) || tempString.Equals("||"))
+                            if (IsComment(currentLine) || currentLine.Equals("||"))
                             {
                                 // Lines that are just "||" are discarded, not kept as content.
                                 continue;
@@ -439,19 +439,19 @@ namespace Autodesk.Ace.AceMigrationUtil
                             // record the menu line.
                             try
                             {
-                                string[] tempString1 = tempString.Split('|');
+                                string[] fields = currentLine.Split('|');
                                 // Exactly three '|' fields make a command line: name, image,
                                 // command.
-                                if (tempString1.Length == 3)
+                                if (fields.Length == 3)
                                 {
                                     // After the first command line, other non-command lines of the
                                     // entry are no longer kept.
                                     isInfoInRange = false;
                                     CommandInfo commandInfo = new CommandInfo();
-                                    commandInfo.content = tempString.Trim();
-                                    commandInfo.commandName = tempString1[0].Trim();
-                                    commandInfo.imageName = tempString1[1].Trim();
-                                    commandInfo.command = tempString1[2].Trim();
+                                    commandInfo.content = currentLine.Trim();
+                                    commandInfo.commandName = fields[0].Trim();
+                                    commandInfo.imageName = fields[1].Trim();
+                                    commandInfo.command = fields[2].Trim();
                                     // A line with an empty command is dropped entirely.
                                     if (!string.IsNullOrEmpty(commandInfo.command))
                                     {
@@ -471,7 +471,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                                 {//Record all non id lines.
                                     // Only non-command lines that come before the first command
                                     // line reach here.
-                                    menu.menuInfos.Add(tempString.Trim());
+                                    menu.menuInfos.Add(currentLine.Trim());
                                 }
                             }
                             catch
