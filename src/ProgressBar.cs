@@ -381,12 +381,12 @@ namespace Autodesk.Ace.AceMigrationUtil
                     {
                         // count total task which needs process
                         int totalStep = 0;
-                        IDictionaryEnumerator entityEnumerator = entriesInfo.entryData.GetEnumerator();
-                        while (entityEnumerator.MoveNext())
+                        IDictionaryEnumerator entryEnumerator = entriesInfo.entryData.GetEnumerator();
+                        while (entryEnumerator.MoveNext())
                         {
                             // if current item is selected, then goto next, 
                             // otherwise discard it
-                            EntryInfo entryInfo = entityEnumerator.Value as EntryInfo;
+                            EntryInfo entryInfo = entryEnumerator.Value as EntryInfo;
                             if (entryInfo == null || !entryInfo.selected || entryInfo.processes.Count == 0)
                             {
                                 continue;
@@ -412,19 +412,19 @@ namespace Autodesk.Ace.AceMigrationUtil
 
                         FileProcess process = null;
                         // Rewinds the entry enumerator for the run pass.
-                        entityEnumerator.Reset();
+                        entryEnumerator.Reset();
                         // The count restarts per top-level item, so the bar restarts for each.
                         int currentStep = 0;
 
                         // scan process list
-                        while (entityEnumerator.MoveNext())
+                        while (entryEnumerator.MoveNext())
                         {
-                            EntryInfo entryInfo = entityEnumerator.Value as EntryInfo;
+                            EntryInfo entryInfo = entryEnumerator.Value as EntryInfo;
                             if (entryInfo != null && entryInfo.selected)
                             {
                                 // excute process
                                 ArrayList processList = entryInfo.processes;
-                                for (int processCount = 0; processCount < processList.Count; processCount++)
+                                for (int processIndex = 0; processIndex < processList.Count; processIndex++)
                                 {
                                     try
                                     {
@@ -435,7 +435,7 @@ namespace Autodesk.Ace.AceMigrationUtil
                                         // reset, the worker blocks here before the next process.
                                         m_waitEvent.Set();
 
-                                        process = processList[processCount] as FileProcess;
+                                        process = processList[processIndex] as FileProcess;
                                         if (null == process || !process.IsValid || !process.Visible)
                                         {
                                             continue;

@@ -31,20 +31,20 @@ namespace Autodesk.Ace.AceMigrationUtil
         {
             m_migrationLabelTable = new Hashtable();
             int labelTop = 20;
-            Label label1 = null;
-            Label label2 = null;
+            Label statusLabel = null;
+            Label doneLabel = null;
             List<Label> labelList = null;
-            IDictionaryEnumerator d = MigrationSettings.Instance.SettingData.GetEnumerator();
-            while (d.MoveNext())
+            IDictionaryEnumerator entriesEnumerator = MigrationSettings.Instance.SettingData.GetEnumerator();
+            while (entriesEnumerator.MoveNext())
             {
-                EntriesInfo entriesInfo = d.Value as EntriesInfo;
+                EntriesInfo entriesInfo = entriesEnumerator.Value as EntriesInfo;
                 if (entriesInfo != null && entriesInfo.selected)
                 {
                     int processCount = 0;
-                    IDictionaryEnumerator d2 = entriesInfo.entryData.GetEnumerator();
-                    while (d2.MoveNext())
+                    IDictionaryEnumerator entryEnumerator = entriesInfo.entryData.GetEnumerator();
+                    while (entryEnumerator.MoveNext())
                     {
-                        EntryInfo entryInfo = d2.Value as EntryInfo;
+                        EntryInfo entryInfo = entryEnumerator.Value as EntryInfo;
                         if (entryInfo != null 
                             && entryInfo.selected
                             && entryInfo.processes.Count > 0)
@@ -60,30 +60,30 @@ namespace Autodesk.Ace.AceMigrationUtil
                     // Groups with no valid, visible steps get no row and no table entry.
                     if (processCount > 0)
                     {
-                        label1 = new Label();
-                        label1.Text = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} (0/{1})", Common.GetElementName(entriesInfo.name), processCount);
-                        label1.Left = 20;
-                        label1.Top = labelTop;
-                        label1.Width = 275;
-                        label1.AutoEllipsis = true;
+                        statusLabel = new Label();
+                        statusLabel.Text = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} (0/{1})", Common.GetElementName(entriesInfo.name), processCount);
+                        statusLabel.Left = 20;
+                        statusLabel.Top = labelTop;
+                        statusLabel.Width = 275;
+                        statusLabel.AutoEllipsis = true;
 
-                        label2 = new Label();
-                        label2.Text = Autodesk.Ace.AceMigrationUtil.Properties.Resources.IDS_LABEL_DONE;
-                        label2.Left = 300;
-                        label2.Top = label1.Top;
-                        label2.Visible = false;
+                        doneLabel = new Label();
+                        doneLabel.Text = Autodesk.Ace.AceMigrationUtil.Properties.Resources.IDS_LABEL_DONE;
+                        doneLabel.Left = 300;
+                        doneLabel.Top = statusLabel.Top;
+                        doneLabel.Visible = false;
 
 
                         // Index 0 is the status label and index 1 is the done label;
                         // UpdateProgressStatus relies on this order.
                         labelList = new List<Label>();
-                        labelList.Add(label1);
-                        labelList.Add(label2);
+                        labelList.Add(statusLabel);
+                        labelList.Add(doneLabel);
 
                         // Hashtable.Add throws on a duplicate or null group name.
                         m_migrationLabelTable.Add(entriesInfo.name, labelList);
-                        this.Controls.Add(label1);
-                        this.Controls.Add(label2);
+                        this.Controls.Add(statusLabel);
+                        this.Controls.Add(doneLabel);
 
                         labelTop += 25;
                     }

@@ -137,11 +137,11 @@ namespace Autodesk.Ace.AceMigrationUtil
         private void InitTextBoxValue()
         {
             // Groups appear in the order this enumerator yields them.
-            IDictionaryEnumerator versionEnumerator = MigrationSettings.Instance.SettingData.GetEnumerator();
+            IDictionaryEnumerator entriesEnumerator = MigrationSettings.Instance.SettingData.GetEnumerator();
 
-            while (versionEnumerator.MoveNext())
+            while (entriesEnumerator.MoveNext())
             {
-                EntriesInfo entries = versionEnumerator.Value as EntriesInfo;
+                EntriesInfo entries = entriesEnumerator.Value as EntriesInfo;
                 if (null == entries || !entries.selected)
                 {
                     continue;
