@@ -28,13 +28,9 @@ namespace Autodesk.Ace.AceMigrationUtil {
         if (!isSource && (File.GetAttributes(file) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
           return true;
 
-        bool bResult = false;
-
         // Fields are separated by two spaces, so a path holding single spaces stays one field.
         string cmdLine = "ValidateDB  -F  " + file + "  " + isSource.ToString();
-        bResult = DBWrapperProcess.ExecDBMerge(cmdLine);  //wd.env may not be set since lisp is not loaded
-
-        return bResult;
+        return DBWrapperProcess.ExecDBMerge(cmdLine);  //wd.env may not be set since lisp is not loaded
       } catch (Exception e) { //return the error so that we can write a log
         ErrMsg = e.Message;
         return false;

@@ -88,13 +88,10 @@ namespace Autodesk.Ace.AceMigrationUtil
                 }
 
                 // execute valid app
-                bool sucess = false;
                 // Fields are separated by two spaces, so a path holding single spaces stays one
                 // field.
                 string strCmd = "ValidateDB  -P  " + file + "  " + isSource.ToString();
-                sucess = DBWrapperProcess.ExecDBMerge(strCmd);
-
-                return sucess;
+                return DBWrapperProcess.ExecDBMerge(strCmd);
 
             }
             catch (Exception e)
